@@ -144,9 +144,9 @@ namespace EventsRestorer
                 {
                     if ((bool)row.Cells[CellNumCheckbox].Value == true)
                     {
-                        // Cells[0] is the hidden Id column. Its text is the key passed to
+                        // Cells[1] is the hidden FilePath column. Its text is the key passed to
                         // RestoreEvent.
-                        if (_restorer.RestoreEvent(row.Cells[0].EditedFormattedValue.ToString()))
+                        if (_restorer.RestoreEvent(row.Cells[1].EditedFormattedValue.ToString()))
                             restored_count++;
                         else
                             error_count++;
