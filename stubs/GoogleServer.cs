@@ -79,14 +79,14 @@ namespace GoogleStandIn
             private string Batch(string body, string boundary)
             {
                 var answers = new StringBuilder();
-                foreach (var part in body.Split(new[] { "--" + boundary }, StringSplitOptions.None).Skip(1))
+                foreach (var part in body.Replace("\r\n", "\n").Split(new[] { "--" + boundary }, StringSplitOptions.None).Skip(1))
                 {
-                    var start = part.IndexOf("\r\n\r\n", StringComparison.Ordinal);
+                    var start = part.IndexOf("\n\n", StringComparison.Ordinal);
                     if (start < 0)
                         continue;
-                    var inner = part.Substring(start + 4);
-                    var requestLine = inner.Substring(0, inner.IndexOf("\r\n", StringComparison.Ordinal)).Split(' ');
-                    var innerBody = inner.Substring(inner.IndexOf("\r\n\r\n", StringComparison.Ordinal) + 4);
+                    var inner = part.Substring(start + 2);
+                    var requestLine = inner.Substring(0, inner.IndexOf('\n')).Split(' ');
+                    var innerBody = inner.Substring(inner.IndexOf("\n\n", StringComparison.Ordinal) + 2);
                     var path = new Uri(new Uri("https://www.googleapis.com"), requestLine[1]).AbsolutePath;
                     var answer = Answer(requestLine[0], path, innerBody, out var status);
                     answers.Append("--" + Boundary + "\r\nContent-Type: application/http\r\n\r\n")

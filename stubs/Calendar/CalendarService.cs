@@ -106,6 +106,7 @@ namespace Google.Apis.Calendar.v3
             public ListRequest(IClientService service)
                 : base(service)
             {
+                InitParameters();
             }
 
             public override string MethodName => "list";
