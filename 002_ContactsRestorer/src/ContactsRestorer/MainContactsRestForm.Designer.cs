@@ -40,7 +40,6 @@ namespace ContactsRestorer
             // 
             this.contactsGridView.AllowUserToAddRows = false;
             this.contactsGridView.AllowUserToDeleteRows = false;
-            this.contactsGridView.AutoGenerateColumns = false;
             this.contactsGridView.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
             this.contactsGridView.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] {
             this.Path,
