@@ -30,7 +30,7 @@ namespace Tests
             box.Write("AweSync/Contacts/bob.xml", Entry("<gd:name><gd:fullName>Bob Jones</gd:fullName><gd:givenName>Bob</gd:givenName></gd:name>"
                 + "<gd:email rel='work' address='bob@example.com' primary='true'/><gd:phoneNumber rel='mobile'>555 0100</gd:phoneNumber>"
                 + "<gd:structuredPostalAddress rel='home'><gd:formattedAddress>1 Main St</gd:formattedAddress></gd:structuredPostalAddress>"
-                + "<gContact:groupMembershipInfo deleted='false' href='" + Friends + "'/><gContact:groupMembershipInfo deleted='false' href='unknown'/>"));
+                + "<gContact:groupMembershipInfo href='" + Friends + "'/><gContact:groupMembershipInfo deleted='false' href='unknown'/>"));
             box.Write("AweSync/Contacts/2016/carol.xmlx", Entry("<gd:email rel='home' address='carol@example.com'/>"), encrypted: true);
         }
 

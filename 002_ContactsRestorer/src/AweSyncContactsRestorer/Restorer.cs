@@ -423,7 +423,7 @@ namespace AweSyncContactsRestorer
 
         private static void AddContactGroup(Contact contact, XmlNode node)
         {
-            var deleted = GetAttr(node, "deleted").ToLower();
+            var deleted = (GetAttr(node, "deleted") ?? "").ToLower();
             var groupId = GetAttr(node, "href");
             // Memberships flagged deleted, with no href, or for a group unknown to the account are
             // dropped so the upload does not reference missing groups.
