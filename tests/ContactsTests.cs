@@ -47,7 +47,9 @@ namespace Tests
             using (var form = new MainContactsRestForm())
             {
                 WriteAccountAndBackups(box);
-                form.Show();
+                // Another program that reads a backup does not keep it from being listed.
+                using (File.OpenRead(Path.Combine(box.Root, "AweSync/Contacts/2016/carol.xmlx")))
+                    Sandbox.Answer(form, form.Show);
                 var rows = (List<GridContact>)Sandbox.Get<DataGridView>(form, "contactsGridView").DataSource;
                 Assert.Equal(new[] { "Ann", "Bob Jones", "carol@example.com" }, rows.Select(row => row.ContactColumn).OrderBy(s => s));
                 Assert.Equal(new[] { "Ann" }, rows.Where(row => !row.CbColumn).Select(row => row.ContactColumn));

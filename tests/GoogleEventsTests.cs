@@ -41,7 +41,9 @@ namespace Tests
             {
                 WriteBackups(box);
                 form.Show();
-                Sandbox.Get<ComboBox>(form, "EventsType").SelectedIndex = 2;
+                // Another program that reads a backup does not keep it from being listed.
+                using (File.OpenRead(Path.Combine(box.Root, Json + "dentist.json")))
+                    Sandbox.Answer(form, () => Sandbox.Get<ComboBox>(form, "EventsType").SelectedIndex = 2);
                 var rows = (List<GridEvent>)Sandbox.Get<DataGridView>(form, "eventsGridView").DataSource;
 
                 Assert.Equal(new[] { "Dentist", "Standup", "Lunch" }, rows.Select(row => row.Title));
@@ -74,6 +76,28 @@ namespace Tests
                 var organizer = Assert.Single(series["attendees"], a => (string)a["email"] == Team);
                 Assert.True((bool)organizer["organizer"]);
                 Assert.Equal(2, series["attendees"].Count());
+            }
+        }
+
+        [Fact]
+        public void GoogleIsSetUpAgainAfterASelectionThatFailed()
+        {
+            using (var box = new Sandbox())
+            using (var form = new MainEventsRestForm())
+            {
+                WriteBackups(box);
+                // The server fails while a file stands where the primary calendar goes.
+                var blocker = box.Write(Path.Combine(box.Account, "calendars", Sandbox.User), "");
+                form.Show();
+                var environments = Sandbox.Get<ComboBox>(form, "EventsType");
+                Sandbox.Answer(form, () => environments.SelectedIndex = 2);
+                File.Delete(blocker);
+                environments.SelectedIndex = 0;
+                environments.SelectedIndex = 2;
+                Sandbox.Click(form, "SelectAll");
+                Sandbox.Click(form, "RestoreContacts");
+
+                Assert.Equal(2, Directory.GetFiles(Path.Combine(box.Account, "calendars", Sandbox.User)).Length);
             }
         }
 

@@ -64,7 +64,10 @@ namespace Tests
             {
                 WriteBackups(box);
                 form.Show();
-                var rows = Choose(form, 1);
+                List<GridEvent> rows = null;
+                // Another program that reads a backup does not keep it from being listed.
+                using (File.OpenRead(Path.Combine(box.Root, Lotus + "secret.dxlx")))
+                    Sandbox.Answer(form, () => rows = Choose(form, 1));
 
                 Assert.Equal(new[] { "Secret", "Weekly" }, rows.Select(row => row.Title));
                 Assert.True(rows[0].IsFileEnrcypted);
@@ -86,7 +89,8 @@ namespace Tests
 
                 Sandbox.Click(form, "SelectAll");
                 Assert.All(grid.Rows.Cast<DataGridViewRow>(), row => Assert.Equal(true, row.Cells["CbCol"].Value));
-                Sandbox.Click(form, "RestoreContacts");
+                using (File.OpenRead(Path.Combine(box.Root, Lotus + "secret.dxlx")))
+                    Sandbox.Click(form, "RestoreContacts");
                 Assert.All(grid.Rows.Cast<DataGridViewRow>(), row => Assert.Equal(false, row.Cells["CbCol"].Value));
 
                 var docs = Directory.GetFiles(Path.Combine(box.Root, "AweSync/MailDb")).Select(XElement.Load).ToList();

@@ -74,11 +74,19 @@ namespace Tests
         /// </summary>
         public static void Click(Form form, string button)
         {
+            Answer(form, () => Get<Button>(form, button).PerformClick());
+        }
+
+        /// <summary>
+        /// Does what a user does on the form and closes the message boxes that it shows.
+        /// </summary>
+        public static void Answer(Form form, Action action)
+        {
             using (var timer = new Timer { Interval = 300 })
             {
                 timer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f != form).ToList().ForEach(f => f.Close());
                 timer.Start();
-                Get<Button>(form, button).PerformClick();
+                action();
             }
         }
     }

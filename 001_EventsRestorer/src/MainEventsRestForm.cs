@@ -41,8 +41,8 @@ namespace EventsRestorer
 
         /// <summary>
         /// Index 0 is "-Select-", 1 is Lotus Notes and 2 is Google. Each restorer is built on its
-        /// first selection and reused after that, so switching back does not read the backups
-        /// again.
+        /// first selection that succeeds and reused after that, so switching back does not read
+        /// the backups again.
         /// </summary>
         private void EventsType_SelectedIndexChanged(object sender, EventArgs e)
         {
@@ -73,10 +73,11 @@ namespace EventsRestorer
                     this.Invoke(new SetLableTextDelegate(SetLableText), new object[] { "Please wait..." });
                     if (_googleRestorer == null)
                     {
-                        _googleRestorer = new GoogleRestorer(_settings, this);
-                        // InitService runs only when the restorer is first created. Later
-                        // selections reuse the instance as it is.
-                        _googleRestorer.InitService();
+                        var googleRestorer = new GoogleRestorer(_settings, this);
+                        // The restorer is kept only once InitService has succeeded, so a failed
+                        // setup is tried again on the next selection; later ones reuse it as it is.
+                        googleRestorer.InitService();
+                        _googleRestorer = googleRestorer;
                     }
                     _restorer = _googleRestorer;
                 }
@@ -92,7 +93,7 @@ namespace EventsRestorer
 
                 // This sorts the restorer's own list in place, earliest start first. The grid is
                 // then bound to that same list.
-                _restorer.GridEvents.Sort((g1, g2) => { return g1.DateStart < g2.DateStart ? -1 : 1; });
+                _restorer.GridEvents.Sort((g1, g2) => { return g1.DateStart.CompareTo(g2.DateStart); });
                 eventsGridView.DataSource = _restorer.GridEvents;
                 this.Invoke(new SetLableTextDelegate(SetLableText), "");
                 debug += "#5";

@@ -112,7 +112,7 @@ namespace AweSyncContactsRestorer
 
             // Create XML reader.
             XmlDocument xmlDoc = new XmlDocument();
-            using (FileStream outFile = new FileStream(filePath, FileMode.Open))
+            using (FileStream outFile = new FileStream(filePath, FileMode.Open, FileAccess.Read))
             {
                 if (isFileEncrypted)
                 {

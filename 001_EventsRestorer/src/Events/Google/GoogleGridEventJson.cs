@@ -64,9 +64,9 @@ namespace EventsRestorer.Events.Google
     public static Event ParseEvent(string filePath, bool isFileEncrypted)
     {
       var js = new NewtonsoftJsonSerializer();
-      // FileMode.Open without a FileShare argument allows others only to read while the file is
-      // open.
-      using (var stream = new FileStream(filePath, FileMode.Open))
+      // Opened for reading only, so read-only backups open too. Without a FileShare argument
+      // others may only read the file while it is open.
+      using (var stream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
       {
         if (isFileEncrypted)
         {

@@ -29,7 +29,7 @@ namespace EventsRestorer.Events.Lotus
             stReaderSettings.XmlResolver = null;
             stReaderSettings.DtdProcessing = DtdProcessing.Parse;
             var doc = new XmlDocument();
-            using (var fileStream = new FileStream(filePath, FileMode.Open))
+            using (var fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
             {
                 if (isFileEncrypted)
                 {

@@ -80,13 +80,14 @@ namespace EventsRestorer.Events.Lotus
                     mainNoteDoc.Save(true, false, true);
                     foreach (GridEvent childEvt in evt.ChildEvents)
                     {
-                        var childNote = CreateLotusDoc(_lotusDb, childEvt.FilePath);
-                        // Each child becomes a response to the restored main document, not a
-                        // separate entry.
-                        childNote.MakeResponse(mainNoteDoc);
-                        childNote.ReplaceItemValue("ApptUNID", mainNoteDoc.UniversalID);
-                        childNote.Save(true, false, true);
-
+                        using (var childNote = CreateLotusDoc(_lotusDb, childEvt.FilePath))
+                        {
+                            // Each child becomes a response to the restored main document, not a
+                            // separate entry.
+                            childNote.MakeResponse(mainNoteDoc);
+                            childNote.ReplaceItemValue("ApptUNID", mainNoteDoc.UniversalID);
+                            childNote.Save(true, false, true);
+                        }
                     }
                 }
 
@@ -107,10 +108,10 @@ namespace EventsRestorer.Events.Lotus
                 using (var dxlImporter = NotesSession.Current.CreateDXLImporter())
                 {
                     var ext = Path.GetExtension(filePath);
-                    // Files whose extension is 5 or more characters long and ends in 'x' are
-                    // decrypted. ".dxlx" qualifies, while ".dxl" has 4 characters and is read as
-                    // plain text.
-                    if (ext.Length >= 5 && ext[ext.Length - 1] == 'x')
+                    // Files whose extension is 5 or more characters long and ends in 'x' or 'X'
+                    // are decrypted. ".dxlx" qualifies, while ".dxl" has 4 characters and is read
+                    // as plain text.
+                    if (ext.Length >= 5 && char.ToLowerInvariant(ext[ext.Length - 1]) == 'x')
                         dxlStr = DecryptFile(filePath);
                     else
                         dxlStr = File.ReadAllText(filePath);
@@ -134,7 +135,7 @@ namespace EventsRestorer.Events.Lotus
 
         private static string DecryptFile(string filePath)
         {
-            using (var fileStream = new FileStream(filePath, FileMode.Open))
+            using (var fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
             {
                 var stream = new MemoryStream();
                 RijndaelReHelper.Decrypt(fileStream, stream);
