@@ -95,7 +95,7 @@ namespace Tests
                 environments.SelectedIndex = 0;
                 environments.SelectedIndex = 2;
                 Sandbox.Click(form, "SelectAll");
-                Sandbox.Click(form, "RestoreContacts");
+                Sandbox.Click(form, "RestoreEvents");
 
                 Assert.Equal(2, Directory.GetFiles(Path.Combine(box.Account, "calendars", Sandbox.User)).Length);
             }

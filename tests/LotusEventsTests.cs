@@ -90,7 +90,7 @@ namespace Tests
                 Sandbox.Click(form, "SelectAll");
                 Assert.All(grid.Rows.Cast<DataGridViewRow>(), row => Assert.Equal(true, row.Cells["CbCol"].Value));
                 using (File.OpenRead(Path.Combine(box.Root, Lotus + "secret.dxlx")))
-                    Sandbox.Click(form, "RestoreContacts");
+                    Sandbox.Click(form, "RestoreEvents");
                 Assert.All(grid.Rows.Cast<DataGridViewRow>(), row => Assert.Equal(false, row.Cells["CbCol"].Value));
 
                 var docs = Directory.GetFiles(Path.Combine(box.Root, "AweSync/MailDb")).Select(XElement.Load).ToList();

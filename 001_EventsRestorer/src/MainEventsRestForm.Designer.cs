@@ -34,7 +34,7 @@ namespace EventsRestorer
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MainEventsRestForm));
             this.eventsGridView = new System.Windows.Forms.DataGridView();
             this.EventsType = new System.Windows.Forms.ComboBox();
-            this.RestoreContacts = new System.Windows.Forms.Button();
+            this.RestoreEvents = new System.Windows.Forms.Button();
             this.DeselectAll = new System.Windows.Forms.Button();
             this.SelectAll = new System.Windows.Forms.Button();
             this.lblSelType = new System.Windows.Forms.Label();
@@ -90,17 +90,17 @@ namespace EventsRestorer
             this.EventsType.TabIndex = 1;
             this.EventsType.SelectedIndexChanged += new System.EventHandler(this.EventsType_SelectedIndexChanged);
             // 
-            // RestoreContacts
+            // RestoreEvents
             // 
-            this.RestoreContacts.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(204)));
-            this.RestoreContacts.Location = new System.Drawing.Point(516, 50);
-            this.RestoreContacts.Margin = new System.Windows.Forms.Padding(4);
-            this.RestoreContacts.Name = "RestoreContacts";
-            this.RestoreContacts.Size = new System.Drawing.Size(241, 28);
-            this.RestoreContacts.TabIndex = 6;
-            this.RestoreContacts.Text = "Restore Events";
-            this.RestoreContacts.UseVisualStyleBackColor = true;
-            this.RestoreContacts.Click += new System.EventHandler(this.RestoreContacts_Click);
+            this.RestoreEvents.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(204)));
+            this.RestoreEvents.Location = new System.Drawing.Point(516, 50);
+            this.RestoreEvents.Margin = new System.Windows.Forms.Padding(4);
+            this.RestoreEvents.Name = "RestoreEvents";
+            this.RestoreEvents.Size = new System.Drawing.Size(241, 28);
+            this.RestoreEvents.TabIndex = 6;
+            this.RestoreEvents.Text = "Restore Events";
+            this.RestoreEvents.UseVisualStyleBackColor = true;
+            this.RestoreEvents.Click += new System.EventHandler(this.RestoreEvents_Click);
             // 
             // DeselectAll
             // 
@@ -231,7 +231,7 @@ namespace EventsRestorer
             this.ClientSize = new System.Drawing.Size(1055, 736);
             this.Controls.Add(this.lblStatus);
             this.Controls.Add(this.lblSelType);
-            this.Controls.Add(this.RestoreContacts);
+            this.Controls.Add(this.RestoreEvents);
             this.Controls.Add(this.DeselectAll);
             this.Controls.Add(this.SelectAll);
             this.Controls.Add(this.EventsType);
@@ -250,7 +250,7 @@ namespace EventsRestorer
 
         private System.Windows.Forms.DataGridView eventsGridView;
         private System.Windows.Forms.ComboBox EventsType;
-        private System.Windows.Forms.Button RestoreContacts;
+        private System.Windows.Forms.Button RestoreEvents;
         private System.Windows.Forms.Button DeselectAll;
         private System.Windows.Forms.Button SelectAll;
         private System.Windows.Forms.Label lblSelType;

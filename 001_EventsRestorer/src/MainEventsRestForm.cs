@@ -132,7 +132,7 @@ namespace EventsRestorer
         /// Only rows whose checkbox holds true are sent. If an exception stops the loop, the
         /// summary still reports the rows handled before it.
         /// </summary>
-        private void RestoreContacts_Click(object sender, EventArgs e)
+        private void RestoreEvents_Click(object sender, EventArgs e)
         {
             var oldCursor = Cursor.Current;
             Cursor.Current = Cursors.WaitCursor;
