@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using log4net;
 using log4net.Config;
 using AweSyncLib;
 using log4net.Appender;
@@ -15,7 +14,6 @@ namespace EventsRestorer
         {
             // log4net is configured before anything logs, so every logger follows the app config.
             XmlConfigurator.Configure();
-            var _log = LogManager.GetLogger(typeof(Program));
             System.Windows.Forms.Application.EnableVisualStyles();
             System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
             System.Windows.Forms.Application.Run(new MainEventsRestForm());

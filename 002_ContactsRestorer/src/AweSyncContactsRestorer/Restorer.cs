@@ -81,9 +81,7 @@ namespace AweSyncContactsRestorer
 
             var files = FindFiles(path);
 
-            var list = GetContactsFromFiles(files, out contactsDict, out contactsDictByPath);
-
-            return list;
+            return GetContactsFromFiles(files, out contactsDict, out contactsDictByPath);
         }
 
         private static List<Contact> GetContactsFromFiles(Dictionary<string, bool> files, out Dictionary<Contact, string> contactsDict, out Dictionary<string, Contact> contactsDictByPath)
@@ -299,7 +297,7 @@ namespace AweSyncContactsRestorer
                         break;
                     case "primary":
                         // Only the exact text "true" marks primary; "True" or "1" leave it false.
-                        primary = attr.Value == "true" ? true : false;
+                        primary = attr.Value == "true";
                         break;
                     case "rel":
                         rel = attr.Value;
@@ -503,8 +501,7 @@ namespace AweSyncContactsRestorer
                 AutoPaging = true,
                 UseSSL = settings.UseSsl
             };
-            var contReq = new ContactsRequest(rs) { Service = service };
-            return contReq;
+            return new ContactsRequest(rs) { Service = service };
         }
 
         private void SetGridData()

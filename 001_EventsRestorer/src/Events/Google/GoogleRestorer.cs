@@ -121,7 +121,6 @@ namespace EventsRestorer.Events.Google
         }
         var targetCal = GetTargetCal(entry);
 
-        var service = _service;
         // Shared by the parent and all exceptions, so the whole series gets one new iCalUID
         // generated once.
         string newUid = null;
@@ -149,7 +148,7 @@ namespace EventsRestorer.Events.Google
           }
         }
         // The parent must exist first, since each exception is linked to its new Id below.
-        var parentEvent = service.Events.Import(entry, targetCal).Execute();
+        var parentEvent = _service.Events.Import(entry, targetCal).Execute();
 
         var batchReq = new BatchRequest(_service);
         foreach (var childEvent in childEvents)
@@ -162,11 +161,11 @@ namespace EventsRestorer.Events.Google
           // others use a plain Insert.
           if (evKey.Attendees != null && evKey.Attendees.Count > 0)
           {
-            req = service.Events.Import(childEvent.Key, targetCal);
+            req = _service.Events.Import(childEvent.Key, targetCal);
           }
           else
           {
-            req = service.Events.Insert(childEvent.Key, targetCal);
+            req = _service.Events.Insert(childEvent.Key, targetCal);
           }
           batchReq.Queue<Event>(req, (respEvent, error, i, message) =>
             {
