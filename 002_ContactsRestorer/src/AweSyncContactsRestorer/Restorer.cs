@@ -110,13 +110,13 @@ namespace AweSyncContactsRestorer
 
             // Create XML reader.
             XmlDocument xmlDoc = new XmlDocument();
-            using (FileStream outFile = new FileStream(filePath, FileMode.Open, FileAccess.Read))
+            using (FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
             {
                 if (isFileEncrypted)
                 {
                     using (var msd = new MemoryStream())
                     {
-                        RijndaelReHelper.Decrypt(outFile, msd);
+                        RijndaelReHelper.Decrypt(fileStream, msd);
                         // Decryption leaves the stream at its end; rewinding lets GZip read from
                         // the first byte. Files are decrypted first, then decompressed.
                         msd.Position = 0;
@@ -130,7 +130,7 @@ namespace AweSyncContactsRestorer
                 }
                 else
                 {
-                    XmlReader reader = XmlReader.Create(outFile, settings);
+                    XmlReader reader = XmlReader.Create(fileStream, settings);
                     xmlDoc.Load(reader);
                 }
             }
@@ -482,11 +482,11 @@ namespace AweSyncContactsRestorer
         /// <summary>
         /// Returns null when the attribute is absent; callers treat null and empty alike.
         /// </summary>
-        private static string GetAttr(XmlNode node, string rel)
+        private static string GetAttr(XmlNode node, string name)
         {
             foreach (XmlNode attr in node.Attributes)
             {
-                if (attr.Name == rel)
+                if (attr.Name == name)
                 {
                     return attr.Value;
                 }

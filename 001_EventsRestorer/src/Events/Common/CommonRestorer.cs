@@ -8,7 +8,7 @@ namespace EventsRestorer.Events.Common
 {
   abstract class CommonRestorer
   {
-    protected string[] _rootPath;
+    protected string[] _rootPaths;
     protected Settings _settings;
 
     public List<GridEvent> GridEvents = new List<GridEvent>();
@@ -20,7 +20,7 @@ namespace EventsRestorer.Events.Common
     public CommonRestorer(Settings settings)
     {
       // two folders are actual for backup files
-      _rootPath = new []
+      _rootPaths = new []
       {
         Path.Combine(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Data"), "Backup\\Events"), // in the same folder where data from Data folder
         Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "AweSync"), "Backup\\Events")  // AppData\AweSync

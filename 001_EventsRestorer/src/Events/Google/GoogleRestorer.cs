@@ -45,8 +45,8 @@ namespace EventsRestorer.Events.Google
     {
       try
       {
-        var inintiator = GoogleAuthHelper.CreateServiceInitiator(_settings, false, false, CancellationToken.None, _parentForm, null, _parentForm);
-        _service = new CalendarService(inintiator);
+        var initializer = GoogleAuthHelper.CreateServiceInitiator(_settings, false, false, CancellationToken.None, _parentForm, null, _parentForm);
+        _service = new CalendarService(initializer);
       }
       finally
       {
@@ -55,7 +55,7 @@ namespace EventsRestorer.Events.Google
         FocusCurrentWindow(_parentForm);
       }
 
-      foreach (var root in _rootPath)
+      foreach (var root in _rootPaths)
       {
         ReadEvents(Path.Combine(root, "GoogleJson"));
       }

@@ -23,7 +23,7 @@ namespace EventsRestorer.Events.Lotus
             : base(settings)
         {
             _lotusDb = LotusHelper.OpenMailDatabase(_settings);
-            foreach (string path in this._rootPath)
+            foreach (string path in this._rootPaths)
             {
                 this.ReadEvents(Path.Combine(path, "Lotus"));
             }
